@@ -69,6 +69,24 @@ namespace UltraViewEVP.Configuration
 
         /// ------------------------------------------------------------------------------------
         /// <summary>
+        /// Initializes static members of the <see cref="VWConfigure"/> class: the supported PTZ
+        /// protocols are the ones the configuration schema names.
+        /// </summary>
+        /// ------------------------------------------------------------------------------------
+        static VWConfigure()
+        {
+            XmlDocument schema = new XmlDocument();
+            schema.LoadXml(Resources.VWConfiguration);
+            XmlNamespaceManager namespaces = new XmlNamespaceManager(schema.NameTable);
+            namespaces.AddNamespace("xs", XmlSchema.Namespace);
+            foreach (XmlNode protocol in schema.SelectNodes("//xs:simpleType[@name='PtzProtocol']//xs:enumeration/@value", namespaces))
+            {
+                supportedPtzProtocols.Add(protocol.Value);
+            }
+        }
+
+        /// ------------------------------------------------------------------------------------
+        /// <summary>
         /// Finalizes an instance of the <see cref="VWConfigure"/> class.
         /// </summary>
         /// ------------------------------------------------------------------------------------
