@@ -112,6 +112,40 @@ namespace UltraViewEVP.Vos
         internal abstract void ReadRegistry(VWRegistryNode node);
 
         /// <summary>
+        /// Writes a part as a node; a null part writes nothing.
+        /// </summary>
+        /// <param name="parent">Parent node.</param>
+        /// <param name="name">Name of the part's node.</param>
+        /// <param name="item">The part, or null.</param>
+        internal static void WriteItem(VWRegistryNode parent, string name, ConfigurationItem item)
+        {
+            if (item != null)
+            {
+                item.WriteRegistry(parent.AddSubNode(name));
+            }
+        }
+
+        /// <summary>
+        /// Reads a part written by WriteItem.
+        /// </summary>
+        /// <typeparam name="T">Part type.</typeparam>
+        /// <param name="parent">Parent node.</param>
+        /// <param name="name">Name of the part's node.</param>
+        /// <returns>The part, or null when its node is absent.</returns>
+        internal static T ReadItem<T>(VWRegistryNode parent, string name) where T : ConfigurationItem, new()
+        {
+            VWRegistryNode node;
+            if (!parent.SubNodes.TryGetValue(name, out node))
+            {
+                return null;
+            }
+
+            T item = new T();
+            item.ReadRegistry(node);
+            return item;
+        }
+
+        /// <summary>
         /// Writes a list as a node holding one numbered node per item.
         /// </summary>
         /// <typeparam name="T">Item type.</typeparam>
@@ -123,7 +157,7 @@ namespace UltraViewEVP.Vos
             VWRegistryNode node = parent.AddSubNode(name);
             for (int i = 0; i < items.Count; i++)
             {
-                items[i].WriteRegistry(node.AddSubNode(i.ToString(CultureInfo.InvariantCulture)));
+                WriteItem(node, i.ToString(CultureInfo.InvariantCulture), items[i]);
             }
         }
 
@@ -140,11 +174,9 @@ namespace UltraViewEVP.Vos
             VWRegistryNode node;
             if (parent.SubNodes.TryGetValue(name, out node))
             {
-                foreach (VWRegistryNode itemNode in node.SubNodes.Values)
+                foreach (string itemName in node.SubNodes.Keys)
                 {
-                    T item = new T();
-                    item.ReadRegistry(itemNode);
-                    items.Add(item);
+                    items.Add(ReadItem<T>(node, itemName));
                 }
             }
 

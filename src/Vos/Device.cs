@@ -81,7 +81,7 @@ namespace UltraViewEVP.Vos
         /// <param name="node">The "Surveillance Services" node.</param>
         internal override void WriteRegistry(VWRegistryNode node)
         {
-            this.General.WriteRegistry(node.AddSubNode("General"));
+            WriteItem(node, "General", this.General);
             this.Network.WriteRegistry(node);
             VWRegistryNode tools = node.AddSubNode("Configuration Tools");
             for (int i = 0; i < this.ConfigurationTools.Count; i++)
@@ -89,11 +89,7 @@ namespace UltraViewEVP.Vos
                 tools.AddSubKey(i.ToString(CultureInfo.InvariantCulture), this.ConfigurationTools[i]);
             }
 
-            if (this.DiskSpace != null)
-            {
-                this.DiskSpace.WriteRegistry(node.AddSubNode("Disk Space"));
-            }
-
+            WriteItem(node, "Disk Space", this.DiskSpace);
             WriteList(node, "Digital Inputs", this.DigitalInputs);
             WriteList(node, "Digital Outputs", this.DigitalOutputs);
             WriteList(node, "Serial Ports", this.SerialPorts);
@@ -105,24 +101,19 @@ namespace UltraViewEVP.Vos
         /// <param name="node">The "Surveillance Services" node.</param>
         internal override void ReadRegistry(VWRegistryNode node)
         {
-            this.General = new General();
-            this.General.ReadRegistry(node.SubNodes["General"]);
+            this.General = ReadItem<General>(node, "General");
             this.Network = new Network();
             this.Network.ReadRegistry(node);
-            VWRegistryNode child;
-            if (node.SubNodes.TryGetValue("Configuration Tools", out child))
+            VWRegistryNode tools;
+            if (node.SubNodes.TryGetValue("Configuration Tools", out tools))
             {
-                foreach (VWRegistryKey key in child.SubKeys.Values)
+                foreach (VWRegistryKey key in tools.SubKeys.Values)
                 {
                     this.ConfigurationTools.Add(key.KeyValueStr);
                 }
             }
 
-            if (node.SubNodes.TryGetValue("Disk Space", out child))
-            {
-                this.DiskSpace = new DiskSpace();
-                this.DiskSpace.ReadRegistry(child);
-            }
+            this.DiskSpace = ReadItem<DiskSpace>(node, "Disk Space");
 
             this.DigitalInputs = ReadList<DigitalInput>(node, "Digital Inputs");
             this.DigitalOutputs = ReadList<DigitalOutput>(node, "Digital Outputs");

@@ -157,15 +157,8 @@ namespace UltraViewEVP.Vos
                 streamNode.AddSubKey("FpsDenominator", denominator * skip);
             }
 
-            if (this.Recording != null)
-            {
-                this.Recording.WriteRegistry(node.AddSubNode("Recording"));
-            }
-
-            if (this.PtzController != null)
-            {
-                this.PtzController.WriteRegistry(node.AddSubNode("PTZ"));
-            }
+            WriteItem(node, "Recording", this.Recording);
+            WriteItem(node, "PTZ", this.PtzController);
         }
 
         /// <summary>
@@ -182,18 +175,8 @@ namespace UltraViewEVP.Vos
                 this.Streams[i].FrameRate = Common.GetFpsFromSkip(ReadInt(streamNode, "FpsNumerator"), ReadInt(streamNode, "FpsDenominator"), this.Data.LowLatency, this.Data.Manufacturer, this.Data.CameraType, this.Data.VideoFormat);
             }
 
-            VWRegistryNode child;
-            if (node.SubNodes.TryGetValue("Recording", out child))
-            {
-                this.Recording = new Recording();
-                this.Recording.ReadRegistry(child);
-            }
-
-            if (node.SubNodes.TryGetValue("PTZ", out child))
-            {
-                this.PtzController = new PtzControl();
-                this.PtzController.ReadRegistry(child);
-            }
+            this.Recording = ReadItem<Recording>(node, "Recording");
+            this.PtzController = ReadItem<PtzControl>(node, "PTZ");
         }
     }
 }

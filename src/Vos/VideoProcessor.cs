@@ -40,15 +40,8 @@ namespace UltraViewEVP.Vos
         internal override void WriteRegistry(VWRegistryNode node)
         {
             WriteString(node, "Name", this.Name);
-            if (this.ProcessingConfiguration != null)
-            {
-                this.ProcessingConfiguration.WriteRegistry(node.AddSubNode("Processing Configuration"));
-            }
-
-            if (this.ProcessingPlugIn != null)
-            {
-                this.ProcessingPlugIn.WriteRegistry(node.AddSubNode("Processing Plug-In"));
-            }
+            WriteItem(node, "Processing Configuration", this.ProcessingConfiguration);
+            WriteItem(node, "Processing Plug-In", this.ProcessingPlugIn);
         }
 
         /// <summary>
@@ -58,18 +51,8 @@ namespace UltraViewEVP.Vos
         internal override void ReadRegistry(VWRegistryNode node)
         {
             this.Name = ReadString(node, "Name");
-            VWRegistryNode child;
-            if (node.SubNodes.TryGetValue("Processing Configuration", out child))
-            {
-                this.ProcessingConfiguration = new ProcessingFile();
-                this.ProcessingConfiguration.ReadRegistry(child);
-            }
-
-            if (node.SubNodes.TryGetValue("Processing Plug-In", out child))
-            {
-                this.ProcessingPlugIn = new ProcessingFile();
-                this.ProcessingPlugIn.ReadRegistry(child);
-            }
+            this.ProcessingConfiguration = ReadItem<ProcessingFile>(node, "Processing Configuration");
+            this.ProcessingPlugIn = ReadItem<ProcessingFile>(node, "Processing Plug-In");
         }
     }
 }

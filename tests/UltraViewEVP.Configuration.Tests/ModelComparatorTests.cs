@@ -16,11 +16,14 @@ namespace UltraViewEVP.Configuration.Tests
         private const string Lobby = "//VideoInput[Data/Name='Lobby']";
 
         /// <summary>
-        /// Equal configurations restart nothing; a changed device name restarts everything once.
+        /// Equal configurations restart nothing, through either constructor; a changed device
+        /// name restarts everything once.
         /// </summary>
         [Fact]
         public void DeviceChangesRestartEverything()
         {
+            string registry = new Xml2Reg(Sample.Load()).GetConfiguration().Root.ToString();
+            Assert.Empty(new ModelComparator(registry, new VWRegistry(registry)).CompareModels());
             Assert.Empty(Compare(Sample.Load(), Sample.Load()));
             Assert.Equal(
                 new[] { string.Empty, string.Empty, "MODIFY" },
