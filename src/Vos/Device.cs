@@ -114,7 +114,6 @@ namespace UltraViewEVP.Vos
             }
 
             this.DiskSpace = ReadItem<DiskSpace>(node, "Disk Space");
-
             this.DigitalInputs = ReadList<DigitalInput>(node, "Digital Inputs");
             this.DigitalOutputs = ReadList<DigitalOutput>(node, "Digital Outputs");
             this.SerialPorts = ReadList<SerialPort>(node, "Serial Ports");
