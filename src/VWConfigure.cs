@@ -10,6 +10,7 @@ namespace UltraViewEVP.Configuration
     using System.Runtime.CompilerServices;
     using System.Security.Cryptography;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using System.Xml;
     using System.Xml.Schema;
@@ -269,6 +270,7 @@ namespace UltraViewEVP.Configuration
                 }
                 if (success)
                 {
+                    rpcClient.LinkDown -= new RpcClient.LinkDownEventHandler(RpcClient_LinkDown);
                     rpcClient.LinkDown += new RpcClient.LinkDownEventHandler(RpcClient_LinkDown);
                     isConnected = true;
                 }
@@ -997,11 +999,9 @@ namespace UltraViewEVP.Configuration
             // Since this is coming from the GUI, it's going to be in a .NET string and
             // we have to convert character values back to their original values.
             regData = regData.Replace("REGEDIT4", string.Empty);
-            // This undoes the escaping applied in WriteConfiguration: \\, \" and \n in the reply
-            // become a backslash, a quote and a newline.
-            regData = regData.Replace(@"\\", @"\");
-            regData = regData.Replace(@"\""", "\"");
-            regData = regData.Replace(@"\n", "\n");
+            // This undoes the escaping applied in WriteConfiguration in one pass: a backslash and
+            // the character after it become a newline for n, and that character otherwise.
+            regData = Regex.Replace(regData, @"\\(.)", match => match.Groups[1].Value == "n" ? "\n" : match.Groups[1].Value, RegexOptions.Singleline);
             this.registry = new VWRegistry(regData);
         }
 

@@ -110,13 +110,13 @@ namespace UltraViewEVP.Vos
         }
 
         /// <summary>
-        /// Gets the manufacturer of a camera type.
+        /// Gets the manufacturer that a manufacturer's name, the text of a camera's Data/Manufacturer, names.
         /// </summary>
-        /// <param name="cameraType">The camera type's name.</param>
+        /// <param name="manufacturer">The manufacturer's name, such as Axis or Spectrocera.</param>
         /// <returns>The manufacturer.</returns>
-        public static Manufacturers GetManufacturerId(string cameraType)
+        public static Manufacturers GetManufacturerId(string manufacturer)
         {
-            return supportedManufacturers[cameraType.Trim()];
+            return Enum.Parse<Manufacturers>(manufacturer.Trim());
         }
 
         /// <summary>

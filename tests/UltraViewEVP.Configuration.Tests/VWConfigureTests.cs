@@ -78,8 +78,8 @@ namespace UltraViewEVP.Configuration.Tests
 
         /// <summary>
         /// The factory configuration comes back with the adapter's address and the VOS version;
-        /// the sample is set, its files pushed, and read back; a change of what was read back
-        /// restarts only its manager.
+        /// the sample, named with a backslash before an n, is set, its files pushed, and read back
+        /// as sent; a change of what was read back restarts only its manager.
         /// </summary>
         [Fact]
         public void SetsAndGetsTheConfiguration()
@@ -92,7 +92,8 @@ namespace UltraViewEVP.Configuration.Tests
             Assert.Equal(32, hash.Length);
 
             string setHash;
-            Assert.True(this.device.SetConfiguration(Sample.Load(), out setHash), this.device.GetLastError().Message);
+            string sample = Sample.Load(document => Sample.Set(document, "//General/Name", @"Front\north"));
+            Assert.True(this.device.SetConfiguration(sample, out setHash), this.device.GetLastError().Message);
             Assert.Equal(new[] { " All managers restarted." }, this.device.RestartedManagers);
             foreach (string file in new[] { "motion.cfg", "motion.plugin" })
             {
@@ -102,7 +103,7 @@ namespace UltraViewEVP.Configuration.Tests
 
             string xml = this.device.GetConfiguration(out hash);
             Assert.Equal(setHash, hash);
-            VwConfiguration expected = Parse(Sample.Load());
+            VwConfiguration expected = Parse(sample);
             expected.ConfigurationToolVersion = this.device.Version;
             expected.VosVersion = "1.0.0.1";
             Assert.Equal(expected, Parse(xml));
@@ -138,18 +139,23 @@ namespace UltraViewEVP.Configuration.Tests
         }
 
         /// <summary>
-        /// Stopping the VOS raises LinkDown and ends the connection.
+        /// Stopping the VOS after a reconnect raises LinkDown once and ends the connection.
         /// </summary>
         [Fact]
         public void LinkDownIsRaised()
         {
             ManualResetEvent down = new ManualResetEvent(false);
-            this.device.LinkDown += delegate { down.Set(); };
+            int raised = 0;
+            this.device.LinkDown += delegate { Interlocked.Increment(ref raised); down.Set(); };
+            Assert.True(this.device.Connect(Address));
+            Assert.True(this.device.Disconnect());
             Assert.True(this.device.Connect(Address));
 
             this.server.Stop();
 
             Assert.True(down.WaitOne(5000));
+            Thread.Sleep(500);
+            Assert.Equal(1, raised);
             Assert.False(this.device.IsConnected);
         }
 
@@ -159,7 +165,7 @@ namespace UltraViewEVP.Configuration.Tests
         [Fact]
         public void TimeLengthAndPtzProtocols()
         {
-            Assert.Equal(8192, this.device.GetTimeLength("Axis Network Camera", 1000, 720, 576, 1000, "MPEG4"));
+            Assert.Equal(8192, this.device.GetTimeLength("Axis", 1000, 720, 576, 1000, "MPEG4"));
             Assert.Equal(new[] { "Pelco-D", "Pelco-P", "VISCA" }, VWConfigure.SupportedPtzProtocols);
         }
 
