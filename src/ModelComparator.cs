@@ -761,9 +761,9 @@ namespace UltraViewEVP.Configuration
                             restartList.Add(newVideoInput.Data.Name + "-ALT");
                             restartList.Add(ActionNames.MODIFY.ToString());
                         }
-                        // oldCount and newCount are only overwritten when the alternate list
-                        // exists, so a missing list keeps the count left by the primary-stream
-                        // comparison.
+                        // A missing alternate list counts as no slave streams.
+                        oldCount = 0;
+                        newCount = 0;
                         if (oldVideoInput.AlternateStream.SlaveStreams != null)
                         {
                             oldCount = oldVideoInput.AlternateStream.SlaveStreams.Count;
@@ -836,14 +836,14 @@ namespace UltraViewEVP.Configuration
                         restartList.Add(oldVideoInput.Data.Name + "-ALT");
                         restartList.Add(ActionNames.DELETE.ToString());
                     }
-                    // These deletions are gated on the new camera's address, while the "-ALT"
-                    // deletion above is gated on the old address.
+                    // These deletions are gated on the old address, like the "-ALT" deletion
+                    // above.
                     if (oldVideoInput.AlternateStream.SlaveStreams != null)
                     {
                         oldCount = oldVideoInput.AlternateStream.SlaveStreams.Count;
                         for (int i = 0; i < oldCount; i++)
                         {
-                            if (newVideoInput.Data.Address.Equals("localhost"))
+                            if (oldVideoInput.Data.Address.Equals("localhost"))
                             {
                                 restartList.Add(ManagerNames.AM.ToString());
                                 restartList.Add(newVideoInput.Data.Name + "-ALT-SLAVE-" + (i + 1));
@@ -982,12 +982,12 @@ namespace UltraViewEVP.Configuration
             {
                 if (oldVideoInput.PtzController != null)
                 {
-                    // This relies on the camera's name already being in the list, which the
-                    // "localhost" insert at the top of this method provides. The three inserts
-                    // place the CM triple just before that camera's triple. For example, [AM, cam,
-                    // MODIFY] becomes [CM, PTZCAMERA-n, DELETE, AM, cam, MODIFY]. IndexOf finds
-                    // the first string equal to the name, wherever it appears.
-                    int insertIndex = restartList.IndexOf(oldVideoInput.Data.Name);
+                    // The three inserts place the CM triple just before the camera's own triple,
+                    // which the "localhost" insert at the top of this method provides. For
+                    // example, [AM, cam, MODIFY] becomes [CM, PTZCAMERA-n, DELETE, AM, cam,
+                    // MODIFY]. IndexOf finds the first string equal to the name, wherever it
+                    // appears; a camera with no triple of its own gets the CM triple at the head.
+                    int insertIndex = System.Math.Max(restartList.IndexOf(oldVideoInput.Data.Name), 1);
                     restartList.Insert(insertIndex-1,ManagerNames.CM.ToString());
                     restartList.Insert(insertIndex,"PTZCAMERA-"+oldVideoInput.PtzController.Index);
                     restartList.Insert(insertIndex+1,ActionNames.DELETE.ToString());
@@ -1061,10 +1061,8 @@ namespace UltraViewEVP.Configuration
                     }
                 }
             }
-            if (delVideoInput.Recording != null)
+            if (delVideoInput.Recording != null && delVideoInput.Recording.ReferencedStorages != null)
             {
-                // Unlike the comparison path, this loop assumes ReferencedStorages is not null
-                // whenever Recording is set.
                 foreach (Storage s in delVideoInput.Recording.ReferencedStorages)
                 {
                     restartList.Add(ManagerNames.SM.ToString());
@@ -1075,8 +1073,8 @@ namespace UltraViewEVP.Configuration
             if (delVideoInput.PtzController != null)
             {
                 // Same positional insert as in CompareVideoInputs. The PTZ DELETE triple lands
-                // just before the camera's AM triple, which must already be in the list.
-                int insertIndex = restartList.IndexOf(delVideoInput.Data.Name);
+                // just before the camera's AM triple, or at the head when it has none.
+                int insertIndex = System.Math.Max(restartList.IndexOf(delVideoInput.Data.Name), 1);
                 restartList.Insert(insertIndex-1,ManagerNames.CM.ToString());
                 restartList.Insert(insertIndex,"PTZCAMERA-"+delVideoInput.PtzController.Index);
                 restartList.Insert(insertIndex+1,ActionNames.DELETE.ToString());
@@ -1138,7 +1136,7 @@ namespace UltraViewEVP.Configuration
                     }
                 }
             }
-            if (newVideoInput.Recording != null)
+            if (newVideoInput.Recording != null && newVideoInput.Recording.ReferencedStorages != null)
             {
                 foreach (Storage s in newVideoInput.Recording.ReferencedStorages)
                 {

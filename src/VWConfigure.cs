@@ -1116,12 +1116,17 @@ namespace UltraViewEVP.Configuration
 
             if (int.Parse(versionTwoArray[3]) != 0 && int.Parse(versionOneArray[3]) != 0)
             {
+                // The first field that differs decides; a zero field is not compared.
                 for (i = 0; i < 4; i++)
                 {
                     if (int.Parse(versionOneArray[i]) != 0 && int.Parse(versionTwoArray[i]) != 0 && int.Parse(versionOneArray[i]) < int.Parse(versionTwoArray[i]))
                     {
                         this.isVersionCorrect = false;
                         throw new Exception("[RalroLinTranslator] Version of the VOS is newer than this tool.");
+                    }
+                    else if (int.Parse(versionOneArray[i]) != 0 && int.Parse(versionTwoArray[i]) != 0 && int.Parse(versionOneArray[i]) > int.Parse(versionTwoArray[i]))
+                    {
+                        break;
                     }
                 }
             }

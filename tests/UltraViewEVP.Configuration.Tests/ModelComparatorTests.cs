@@ -90,6 +90,28 @@ namespace UltraViewEVP.Configuration.Tests
         }
 
         /// <summary>
+        /// A camera away from localhost gets no AM triples, and its old PTZ camera's deletion
+        /// still comes first: on a new PTZ index, and when the camera is deleted.
+        /// </summary>
+        [Fact]
+        public void RemoteCameraPtzDeletionComesFirst()
+        {
+            string remote = Sample.Load(document => Sample.Set(document, Lobby + "/Data/Address", "10.0.0.5"));
+            string changed = Sample.Load(document =>
+            {
+                Sample.Set(document, Lobby + "/Data/Address", "10.0.0.5");
+                Sample.Set(document, Lobby + "/PtzController/Index", "2");
+            });
+
+            Assert.Equal(
+                new[] { "CM", "PTZCAMERA-1", "DELETE", "VPM", "Lobby motion", "MODIFY", "CM", "PTZCAMERA-2", "NEW" },
+                Compare(changed, remote));
+            Assert.Equal(
+                new[] { "CM", "PTZCAMERA-1", "DELETE", "VPM", "Lobby motion", "DELETE", "SM", "S1", "DELETE" },
+                Compare(Sample.Load(document => Sample.Remove(document, Lobby)), remote));
+        }
+
+        /// <summary>
         /// A serial port's change modifies it and the PTZ camera on it.
         /// </summary>
         [Fact]

@@ -116,7 +116,8 @@ namespace UltraViewEVP.Configuration.Tests
         }
 
         /// <summary>
-        /// XML that is not well formed or fails the schema, and a VOS newer than the tool.
+        /// XML that is not well formed or fails the schema, and a VOS newer than the tool; a tool
+        /// newer in its first field is not refused for a later one.
         /// </summary>
         [Fact]
         public void RefusedConfigurationsAreReported()
@@ -136,6 +137,15 @@ namespace UltraViewEVP.Configuration.Tests
             Assert.Equal(VWErrorCode.INCORRECT_VERSION, this.device.GetLastError().Code);
             Assert.Null(this.device.GetConfiguration(out hash));
             Assert.Equal(VWErrorCode.INCORRECT_VERSION, this.device.GetLastError().Code);
+
+            this.device.Disconnect();
+            this.server.Stop();
+            this.Start("1.5.0 Changelist 1");
+            using (VWConfigure newer = new NewerTool())
+            {
+                Assert.True(newer.Connect(Address));
+                Assert.NotNull(newer.GetConfiguration(out hash));
+            }
         }
 
         /// <summary>
@@ -195,6 +205,13 @@ namespace UltraViewEVP.Configuration.Tests
 
             Assert.Matches("Restarted managers: All managers restarted.\nHash: [0-9a-f]{32}\nHash: [0-9a-f]{32}\nCONFIGURATION_INVALID: ", output.ToString());
             Assert.Equal(Parse(File.ReadAllText(read)).Device, Parse(File.ReadAllText(sent)).Device);
+        }
+
+        /// <summary>
+        /// The tool at this assembly's version, 2.1.0.1.
+        /// </summary>
+        private class NewerTool : VWConfigure
+        {
         }
 
         /// <summary>
