@@ -331,8 +331,9 @@ namespace UltraViewEVP.Configuration
         public bool SetConfiguration(string config, out string hashcode)
         {
             // Each public operation starts from NO_ERROR, so lastError only describes the most
-            // recent call.
+            // recent call; a server failure of an earlier call is forgotten too.
             this.lastError = new VWError(VWErrorCode.NO_ERROR);
+            this.didRpcMethodFailed = false;
             bool success = true;
             hashcode = string.Empty;
 
@@ -513,12 +514,12 @@ namespace UltraViewEVP.Configuration
         public string GetVOSVersion()
         {
             string vosVersion = string.Empty;
+            // This is a separate short-lived client on port 4001, or redirected there through
+            // the tunnel, so the configuration connection on port 4000 is not used. It relies
+            // on the ipaddress and tunnelPort left by the last Connect call.
+            RpcClient client = new RpcClient();
             try
             {
-                // This is a separate short-lived client on port 4001, or redirected there through
-                // the tunnel, so the configuration connection on port 4000 is not used. It relies
-                // on the ipaddress and tunnelPort left by the last Connect call.
-                RpcClient client = new RpcClient();
                 bool success = true;
                 if (this.tunnelPort > 0)
                 {
@@ -548,7 +549,7 @@ namespace UltraViewEVP.Configuration
             }
             catch (SocketException se)
             {
-                if (this.rpcClient.LastError.Code == RpcErrorCode.TIMED_OUT)
+                if (client.LastError.Code == RpcErrorCode.TIMED_OUT)
                 {
                     this.lastError = new VWError(VWErrorCode.TIMED_OUT, se.Message);
                 }
@@ -563,6 +564,10 @@ namespace UltraViewEVP.Configuration
             {
                 this.lastError = new VWError(VWErrorCode.CONNECTION_ERROR, e.Message);
                 vosVersion = null;
+            }
+            finally
+            {
+                client.Disconnect();
             }
 
             return vosVersion;
@@ -764,8 +769,13 @@ namespace UltraViewEVP.Configuration
             // This reads the server's current configuration into this.registry and
             // xmlConfiguration, and resets lastError to NO_ERROR. Its out value is the MD5 hash of
             // that registry text. Failures inside it are recorded in lastError, not thrown, so the
-            // write goes ahead regardless.
+            // write goes ahead regardless; the server's state is then unknown, and the comparison
+            // below starts from an empty configuration.
             this.GetConfiguration(out oldConfigData);
+            if (this.lastError.Code != VWErrorCode.NO_ERROR)
+            {
+                this.registry = null;
+            }
 
             int dataLength = configurationData.Length;
             // Backslashes must be doubled first. Escaping quotes or newlines first would have
@@ -950,6 +960,10 @@ namespace UltraViewEVP.Configuration
             {
                 // Off an STA thread, all transfers are awaited in a single call.
                 System.Threading.WaitHandle.WaitAll((System.Threading.WaitHandle[])doneEvents.ToArray());
+            }
+            foreach (System.Threading.ManualResetEvent doneEvent in doneEvents)
+            {
+                doneEvent.Dispose();
             }
         }
 
@@ -1155,6 +1169,7 @@ namespace UltraViewEVP.Configuration
             bool dhcpEnabled = false;
             string dnsDomain = string.Empty;
             string dnsServers = string.Empty;
+            RpcClient client = new RpcClient();
             try
             {
                 if (this.registry != null)
@@ -1194,7 +1209,6 @@ namespace UltraViewEVP.Configuration
 
 
                 }
-                RpcClient client = new RpcClient();
                 bool connect = true;
                 if (this.tunnelPort > 0)
                 {
@@ -1310,6 +1324,10 @@ namespace UltraViewEVP.Configuration
             {
                 success = false;
             }
+            finally
+            {
+                client.Disconnect();
+            }
             // False also covers the cases where nothing needed changing, so a caller cannot tell
             // those apart from an error.
             return success;
@@ -1329,6 +1347,7 @@ namespace UltraViewEVP.Configuration
             string gateway = string.Empty;
             bool dhcpEnabled = false;
             string dnsServers = string.Empty;
+            RpcClient client = new RpcClient();
             try
             {
                 // This needs the registry from ReadConfiguration. The server's actual adapter
@@ -1340,7 +1359,6 @@ namespace UltraViewEVP.Configuration
                     {
                         address = node.SubKeys["Address"].KeyValueStr;
                     }
-                    RpcClient client = new RpcClient();
                     bool connect = true;
                     if (this.tunnelPort > 0)
                     {
@@ -1453,6 +1471,10 @@ namespace UltraViewEVP.Configuration
             catch (Exception)
             {
                 success = false;
+            }
+            finally
+            {
+                client.Disconnect();
             }
 
             return success;
