@@ -545,7 +545,6 @@ namespace UltraViewEVP.Configuration
                 {
                     vosVersion = (string)outputParameters.OutputParameters["ProductVersion"];
                 }
-                client.Disconnect();
             }
             catch (SocketException se)
             {
@@ -1317,7 +1316,6 @@ namespace UltraViewEVP.Configuration
 
 
                     }
-                    client.Disconnect();
                 }
             }
             catch (Exception)
@@ -1456,7 +1454,6 @@ namespace UltraViewEVP.Configuration
                             }
 
                         }
-                        client.Disconnect();
                     }
                     else
                     {
