@@ -256,7 +256,6 @@ namespace UltraViewEVP.Configuration
                     if (success)
                     {
                         Dictionary<string, object> args = new Dictionary<string, object>();
-                        args = new Dictionary<string, object>();
                         args.Add("servicePort", 4000);
 
                         // Through a tunnel, the first call names service port 4000, the same port
@@ -528,7 +527,6 @@ namespace UltraViewEVP.Configuration
                     if (success)
                     {
                         Dictionary<string, object> args = new Dictionary<string, object>();
-                        args = new Dictionary<string, object>();
                         args.Add("servicePort", 4001);
 
                         client.Call("redirect", args);
@@ -606,8 +604,7 @@ namespace UltraViewEVP.Configuration
             videoInput.PrimaryStream.Resolution.Width = width;
             videoInput.PrimaryStream.Resolution.Height = height;
 
-            int timeLength = videoInput.PrimaryStream.GetTimeLength(storageSpace);
-            return timeLength;
+            return videoInput.PrimaryStream.GetTimeLength(storageSpace);
         }
 
         /// ------------------------------------------------------------------------------------
@@ -810,11 +807,10 @@ namespace UltraViewEVP.Configuration
             // Compare models
             ModelComparator modelComparator = new ModelComparator(configurationData, this.registry);
             modelComparatorChanges = modelComparator.CompareModels();
-            string[] modifiedChanges = modelComparatorChanges.ToArray();
             int i = 0;
             string restartDebugInfoString = string.Empty;
 
-            Dictionary<string, object> temp = new Dictionary<string, object>();
+            Dictionary<string, object> notifyParams = new Dictionary<string, object>();
 
             this.RestartedManagers.Clear(); // We have to clear this, it is a public variable that
             // is used for the GUI.
@@ -824,7 +820,7 @@ namespace UltraViewEVP.Configuration
                 // The comparator's result is a flat list of triples: type, service, action. i
                 // advances by 3, so the count must be a multiple of 3 or the reads at i + 1 and i
                 // + 2 go out of range. An empty type marks an all-managers restart.
-                string typeStr = modifiedChanges[i];
+                string typeStr = modelComparatorChanges[i];
                 if (typeStr == string.Empty)
                 {
                     // For the "All managers restarted type.
@@ -833,7 +829,7 @@ namespace UltraViewEVP.Configuration
                 else
                 {
                     restartDebugInfoString = " Restarted " + typeStr + " manager " +
-                        modifiedChanges[i + 1] + " with action " + modifiedChanges[i + 2];
+                        modelComparatorChanges[i + 1] + " with action " + modelComparatorChanges[i + 2];
                 }
 
                 // Only send one notify change per service and changetype (avoid duplicates)
@@ -842,11 +838,11 @@ namespace UltraViewEVP.Configuration
                     // The duplicate check is keyed on the text shown to the user. Every triple
                     // with an empty type maps to the same " All managers restarted." text, so only
                     // the first such triple is notified.
-                    temp.Clear();
-                    temp.Add("type", modifiedChanges[i]);
-                    temp.Add("service", modifiedChanges[i + 1]);
-                    temp.Add("action", modifiedChanges[i + 2]);
-                    response = this.rpcClient.Call("notify", temp);
+                    notifyParams.Clear();
+                    notifyParams.Add("type", modelComparatorChanges[i]);
+                    notifyParams.Add("service", modelComparatorChanges[i + 1]);
+                    notifyParams.Add("action", modelComparatorChanges[i + 2]);
+                    response = this.rpcClient.Call("notify", notifyParams);
                     // The entry is recorded before the reply is checked, so after a failed notify
                     // the list still names that manager.
                     this.RestartedManagers.Add(restartDebugInfoString);
@@ -936,7 +932,7 @@ namespace UltraViewEVP.Configuration
                     // The stream opened here is handed to SendFileState and is not closed in this
                     // method. eventCount equals doneEvents.Count, so the index picks the event
                     // just added.
-                    SendFileState state = new SendFileState(this.ipaddress, port, info.OpenRead(), (System.Threading.ManualResetEvent)doneEvents[eventCount]);
+                    SendFileState state = new SendFileState(this.ipaddress, port, info.OpenRead(), doneEvents[eventCount]);
                     System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(state.SendData));
                     eventCount++;
                 }
@@ -952,13 +948,13 @@ namespace UltraViewEVP.Configuration
                 {
                     System.Threading.WaitHandle[] obj = new System.Threading.WaitHandle[1];
                     obj[0] = nextResetEvent;
-                    int waitresult = System.Threading.WaitHandle.WaitAny(obj);
+                    System.Threading.WaitHandle.WaitAny(obj);
                 }
             }
             else if (doneEvents.Count > 0)
             {
                 // Off an STA thread, all transfers are awaited in a single call.
-                System.Threading.WaitHandle.WaitAll((System.Threading.WaitHandle[])doneEvents.ToArray());
+                System.Threading.WaitHandle.WaitAll(doneEvents.ToArray());
             }
             foreach (System.Threading.ManualResetEvent doneEvent in doneEvents)
             {
@@ -974,7 +970,6 @@ namespace UltraViewEVP.Configuration
         protected void ReadConfiguration()
         {
             Dictionary<string, object> rpcParams = new Dictionary<string, object>();
-            Dictionary<string, object> tempDict = new Dictionary<string, object>();
             string response = string.Empty;
             rpcParams.Add("type", string.Empty);
             response = this.rpcClient.Call("getConfiguration", rpcParams);
@@ -1216,7 +1211,6 @@ namespace UltraViewEVP.Configuration
                     if (connect)
                     {
                         Dictionary<string, object> args = new Dictionary<string, object>();
-                        args = new Dictionary<string, object>();
                         args.Add("servicePort", 4001);
 
                         client.Call("redirect", args);
@@ -1259,7 +1253,7 @@ namespace UltraViewEVP.Configuration
                             netmask = (string)outputParameters.OutputParameters["subnetMask[" + numAdapters + "]"];
                             // Here only -1 counts as DHCP enabled, while GetNetworkConfiguration
                             // treats any nonzero value as enabled.
-                            dhcpEnabled = ((int)outputParameters.OutputParameters["dhcpEnable[" + numAdapters + "]"] == -1 ? true : false);
+                            dhcpEnabled = (int)outputParameters.OutputParameters["dhcpEnable[" + numAdapters + "]"] == -1;
                             gateway = (string)outputParameters.OutputParameters["gateway[" + numAdapters + "]"];
                             dnsServers = (string)outputParameters.OutputParameters["dnsServers[" + numAdapters + "]"];
                         }
@@ -1282,7 +1276,6 @@ namespace UltraViewEVP.Configuration
                             if ((dhcpEnabled != currDHCPEnabled) || (address != currAddress) || (netmask != currNetmask) || (gateway != currGateway) || (currDnsServers != dnsServers))
                             {
                                 Dictionary<string, object> args = new Dictionary<string, object>();
-                                args = new Dictionary<string, object>();
                                 // The adapter name, host name, search path and broadcast come from
                                 // the server. The addressing fields come from the registry.
                                 args.Add("adapterName", currAdapterName);
@@ -1365,7 +1358,6 @@ namespace UltraViewEVP.Configuration
                         if (connect)
                         {
                             Dictionary<string, object> args = new Dictionary<string, object>();
-                            args = new Dictionary<string, object>();
                             args.Add("servicePort", 4001);
 
                             client.Call("redirect", args);
@@ -1398,7 +1390,7 @@ namespace UltraViewEVP.Configuration
                             {
                                 netmask = (string)outputParameters.OutputParameters["subnetMask[" + numAdapters + "]"];
                                 gateway = (string)outputParameters.OutputParameters["gateway[" + numAdapters + "]"];
-                                dhcpEnabled = ((int)outputParameters.OutputParameters["dhcpEnable[" + numAdapters + "]"] == 0 ? false : true);
+                                dhcpEnabled = (int)outputParameters.OutputParameters["dhcpEnable[" + numAdapters + "]"] != 0;
                                 dnsServers = (string)outputParameters.OutputParameters["dnsServers[" + numAdapters + "]"];
 
                             }
