@@ -1148,20 +1148,20 @@ namespace UltraViewEVP.Configuration
         /// ------------------------------------------------------------------------------------
         private bool SetNetworkConfiguration()
         {
-            string currAddress = string.Empty;
-            string currNetmask = string.Empty;
-            string currGateway = string.Empty;
-            string currDnsServers = string.Empty;
+            string desiredAddress = string.Empty;
+            string desiredNetmask = string.Empty;
+            string desiredGateway = string.Empty;
+            string desiredDnsServers = string.Empty;
             string broadcast = string.Empty;
-            string currAdapterName = string.Empty;
-            string currDomainName = string.Empty;
-            bool currDHCPEnabled = false;
+            string adapterName = string.Empty;
+            string hostName = string.Empty;
+            bool desiredDHCPEnabled = false;
             bool success = true;
             string gateway = string.Empty;
             string address = string.Empty;
             string netmask = string.Empty;
             bool dhcpEnabled = false;
-            string dnsDomain = string.Empty;
+            string dnsSearchPath = string.Empty;
             string dnsServers = string.Empty;
             RpcClient client = new RpcClient();
             try
@@ -1174,15 +1174,15 @@ namespace UltraViewEVP.Configuration
                     VWRegistryNode node = this.registry.Root.FindSubNode("HKEY_LOCAL_MACHINE\\SOFTWARE\\CaldaRo\\Surveillance Services");
                     if (node.SubKeys.ContainsKey("Address"))
                     {
-                        currAddress = node.SubKeys["Address"].KeyValueStr;
+                        desiredAddress = node.SubKeys["Address"].KeyValueStr;
                     }
                     if (node.SubKeys.ContainsKey("Netmask"))
                     {
-                        currNetmask = node.SubKeys["Netmask"].KeyValueStr;
+                        desiredNetmask = node.SubKeys["Netmask"].KeyValueStr;
                     }
                     if (node.SubKeys.ContainsKey("DefaultGateway"))
                     {
-                        currGateway = node.SubKeys["DefaultGateway"].KeyValueStr;
+                        desiredGateway = node.SubKeys["DefaultGateway"].KeyValueStr;
                     }
 
                     // Dhcp enabled is a bool, so there is no "Empty code in this.registry that checks for empty and
@@ -1193,11 +1193,11 @@ namespace UltraViewEVP.Configuration
                         // Only "True" or "False" (in any case) parse. Other text throws, and the
                         // method returns false. GetNetworkConfiguration writes this key with
                         // bool.ToString.
-                        currDHCPEnabled = bool.Parse(node.SubKeys["DHCPEnabled"].KeyValueStr);
+                        desiredDHCPEnabled = bool.Parse(node.SubKeys["DHCPEnabled"].KeyValueStr);
                     }
                     if (node.SubKeys.ContainsKey("DnsServers"))
                     {
-                        currDnsServers = node.SubKeys["DnsServers"].KeyValueStr;
+                        desiredDnsServers = node.SubKeys["DnsServers"].KeyValueStr;
                     }
 
 
@@ -1225,37 +1225,37 @@ namespace UltraViewEVP.Configuration
                     string response = client.Call("getNetworkAdapterInfos");
                     RpcOutputParameters outputParameters = new RpcOutputParameters(response);
 
-                    int numAdapters = -1;
+                    int adapterIndex = -1;
                     if (outputParameters.RpcWasCalled)
                     {
                         int count = (int)outputParameters.OutputParameters["networkAdapterCount"];
                         for (int i = 0; i < count; i++)
                         {
-                            string get_ip = (string)outputParameters.OutputParameters["ipAddress[" + i.ToString() + "]"];
+                            string ipAddress = (string)outputParameters.OutputParameters["ipAddress[" + i.ToString() + "]"];
 
                             // The adapter is chosen by matching its address with the one given to
                             // Connect. If none matches, nothing is sent and the method returns
                             // false.
-                            if (get_ip.Trim().CompareTo(this.ipaddress.Trim()) == 0)
+                            if (ipAddress.Trim().CompareTo(this.ipaddress.Trim()) == 0)
                             {
-                                numAdapters = i;
+                                adapterIndex = i;
                                 break;
                             }
                         }
-                        if (numAdapters >= 0)
+                        if (adapterIndex >= 0)
                         {
-                            currAdapterName = (string)outputParameters.OutputParameters["name[" + numAdapters + "]"];
-                            broadcast = (string)outputParameters.OutputParameters["broadcast[" + numAdapters + "]"];
-                            dnsDomain = (string)outputParameters.OutputParameters["dnsSearchPath[" + numAdapters + "]"];
+                            adapterName = (string)outputParameters.OutputParameters["name[" + adapterIndex + "]"];
+                            broadcast = (string)outputParameters.OutputParameters["broadcast[" + adapterIndex + "]"];
+                            dnsSearchPath = (string)outputParameters.OutputParameters["dnsSearchPath[" + adapterIndex + "]"];
                             // Commas in the host name are sent as semicolons.
-                            currDomainName = ((string)outputParameters.OutputParameters["hostName[" + numAdapters + "]"]).Replace(',', ';');
-                            address = (string)outputParameters.OutputParameters["ipAddress[" + numAdapters + "]"];
-                            netmask = (string)outputParameters.OutputParameters["subnetMask[" + numAdapters + "]"];
+                            hostName = ((string)outputParameters.OutputParameters["hostName[" + adapterIndex + "]"]).Replace(',', ';');
+                            address = (string)outputParameters.OutputParameters["ipAddress[" + adapterIndex + "]"];
+                            netmask = (string)outputParameters.OutputParameters["subnetMask[" + adapterIndex + "]"];
                             // Here only -1 counts as DHCP enabled, while GetNetworkConfiguration
                             // treats any nonzero value as enabled.
-                            dhcpEnabled = (int)outputParameters.OutputParameters["dhcpEnable[" + numAdapters + "]"] == -1;
-                            gateway = (string)outputParameters.OutputParameters["gateway[" + numAdapters + "]"];
-                            dnsServers = (string)outputParameters.OutputParameters["dnsServers[" + numAdapters + "]"];
+                            dhcpEnabled = (int)outputParameters.OutputParameters["dhcpEnable[" + adapterIndex + "]"] == -1;
+                            gateway = (string)outputParameters.OutputParameters["gateway[" + adapterIndex + "]"];
+                            dnsServers = (string)outputParameters.OutputParameters["dnsServers[" + adapterIndex + "]"];
                         }
                         else
                         {
@@ -1270,24 +1270,24 @@ namespace UltraViewEVP.Configuration
                     if (success)
                     {
                         // Nothing is sent when both the server and the desired settings use DHCP.
-                        if (!currDHCPEnabled || !dhcpEnabled)
+                        if (!desiredDHCPEnabled || !dhcpEnabled)
                         {
                             // This is needed so that we do not get our autorestart function messing around, returning an error.
-                            if ((dhcpEnabled != currDHCPEnabled) || (address != currAddress) || (netmask != currNetmask) || (gateway != currGateway) || (currDnsServers != dnsServers))
+                            if ((dhcpEnabled != desiredDHCPEnabled) || (address != desiredAddress) || (netmask != desiredNetmask) || (gateway != desiredGateway) || (desiredDnsServers != dnsServers))
                             {
                                 Dictionary<string, object> args = new Dictionary<string, object>();
                                 // The adapter name, host name, search path and broadcast come from
                                 // the server. The addressing fields come from the registry.
-                                args.Add("adapterName", currAdapterName);
-                                args.Add("hostName", currDomainName);
-                                args.Add("dnsServers", currDnsServers);
-                                args.Add("dnsSearchPath", dnsDomain);
-                                args.Add("ipAddress", currAddress);
-                                args.Add("netMask", currNetmask);
-                                args.Add("gateway", currGateway);
+                                args.Add("adapterName", adapterName);
+                                args.Add("hostName", hostName);
+                                args.Add("dnsServers", desiredDnsServers);
+                                args.Add("dnsSearchPath", dnsSearchPath);
+                                args.Add("ipAddress", desiredAddress);
+                                args.Add("netMask", desiredNetmask);
+                                args.Add("gateway", desiredGateway);
                                 args.Add("broadcast", broadcast);
                                 // DHCP goes out as 1 or 0.
-                                args.Add("dhcpEnable", (currDHCPEnabled ? 1 : 0));
+                                args.Add("dhcpEnable", (desiredDHCPEnabled ? 1 : 0));
 
                                 response = client.Call("setNetworkConfig", args);
                                 // Any reply not starting with OK counts as failure. The method
@@ -1375,23 +1375,23 @@ namespace UltraViewEVP.Configuration
                         if (outputParameters.RpcWasCalled)
                         {
                             int count = (int)outputParameters.OutputParameters["networkAdapterCount"];
-                            int numAdapters = -1;
+                            int adapterIndex = -1;
                             for (int i = 0; i < count; i++)
                             {
                                 string ipAddress = (string)outputParameters.OutputParameters["ipAddress[" + i.ToString() + "]"];
 
                                 if (ipAddress.Trim().CompareTo(this.ipaddress.Trim()) == 0)
                                 {
-                                    numAdapters = i;
+                                    adapterIndex = i;
                                     break;
                                 }
                             }
-                            if (numAdapters >= 0)
+                            if (adapterIndex >= 0)
                             {
-                                netmask = (string)outputParameters.OutputParameters["subnetMask[" + numAdapters + "]"];
-                                gateway = (string)outputParameters.OutputParameters["gateway[" + numAdapters + "]"];
-                                dhcpEnabled = (int)outputParameters.OutputParameters["dhcpEnable[" + numAdapters + "]"] != 0;
-                                dnsServers = (string)outputParameters.OutputParameters["dnsServers[" + numAdapters + "]"];
+                                netmask = (string)outputParameters.OutputParameters["subnetMask[" + adapterIndex + "]"];
+                                gateway = (string)outputParameters.OutputParameters["gateway[" + adapterIndex + "]"];
+                                dhcpEnabled = (int)outputParameters.OutputParameters["dhcpEnable[" + adapterIndex + "]"] != 0;
+                                dnsServers = (string)outputParameters.OutputParameters["dnsServers[" + adapterIndex + "]"];
 
                             }
                             else
