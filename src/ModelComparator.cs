@@ -333,18 +333,18 @@ namespace UltraViewEVP.Configuration
                                                 bool foundEquals;
 
                                                 // Check if any digital output has been deleted or changed
-                                                foreach (DigitalOutput di in cOldModel.Device.DigitalOutputs)
+                                                foreach (DigitalOutput dout in cOldModel.Device.DigitalOutputs)
                                                 {
                                                     foundEquals = false;
-                                                    foreach (DigitalOutput di2 in cNewModel.Device.DigitalOutputs)
+                                                    foreach (DigitalOutput dout2 in cNewModel.Device.DigitalOutputs)
                                                     {
-                                                        if (di.Name == di2.Name)
+                                                        if (dout.Name == dout2.Name)
                                                         {
                                                             foundEquals = true;
-                                                            if (di2 != di)
+                                                            if (dout2 != dout)
                                                             {
                                                                 restartList.Add(ManagerNames.ROM.ToString());
-                                                                restartList.Add(di.Name);
+                                                                restartList.Add(dout.Name);
                                                                 restartList.Add(ActionNames.MODIFY.ToString());
                                                             }
                                                         }
@@ -352,17 +352,17 @@ namespace UltraViewEVP.Configuration
                                                     if (!foundEquals)
                                                     {
                                                         restartList.Add(ManagerNames.ROM.ToString());
-                                                        restartList.Add(di.Name);
+                                                        restartList.Add(dout.Name);
                                                         restartList.Add(ActionNames.DELETE.ToString());
                                                     }
                                                 }
                                                 // Then check if any new digital output has been created
-                                                foreach (DigitalOutput di2 in cNewModel.Device.DigitalOutputs)
+                                                foreach (DigitalOutput dout2 in cNewModel.Device.DigitalOutputs)
                                                 {
                                                     foundEquals = false;
-                                                    foreach (DigitalOutput di in cOldModel.Device.DigitalOutputs)
+                                                    foreach (DigitalOutput dout in cOldModel.Device.DigitalOutputs)
                                                     {
-                                                        if (di.Name == di2.Name)
+                                                        if (dout.Name == dout2.Name)
                                                         {
                                                             foundEquals = true;
                                                         }
@@ -370,7 +370,7 @@ namespace UltraViewEVP.Configuration
                                                     if (!foundEquals)
                                                     {
                                                         restartList.Add(ManagerNames.ROM.ToString());
-                                                        restartList.Add(di2.Name);
+                                                        restartList.Add(dout2.Name);
                                                         restartList.Add(ActionNames.NEW.ToString());
                                                     }
                                                 }
@@ -379,10 +379,10 @@ namespace UltraViewEVP.Configuration
                                         else
                                         {
                                             // There are not old digital outputs
-                                            foreach (DigitalOutput di2 in cNewModel.Device.DigitalOutputs)
+                                            foreach (DigitalOutput dout2 in cNewModel.Device.DigitalOutputs)
                                             {
                                                 restartList.Add(ManagerNames.ROM.ToString());
-                                                restartList.Add(di2.Name);
+                                                restartList.Add(dout2.Name);
                                                 restartList.Add(ActionNames.NEW.ToString());
                                             }
                                         }
@@ -390,10 +390,10 @@ namespace UltraViewEVP.Configuration
                                     else if (cOldModel.Device.DigitalOutputs != null)
                                     {
                                         // There are not new digital outputs
-                                        foreach (DigitalOutput di in cOldModel.Device.DigitalOutputs)
+                                        foreach (DigitalOutput dout in cOldModel.Device.DigitalOutputs)
                                         {
                                             restartList.Add(ManagerNames.ROM.ToString());
-                                            restartList.Add(di.Name);
+                                            restartList.Add(dout.Name);
                                             restartList.Add(ActionNames.DELETE.ToString());
                                         }
                                     }
@@ -412,26 +412,26 @@ namespace UltraViewEVP.Configuration
                                             if (!cNewModel.Device.SerialPorts.SequenceEqual(cOldModel.Device.SerialPorts))
                                             {
                                                 bool foundEquals;
-                                                string s1, s2;
+                                                string oldKey, newKey;
 
                                                 // Check if any serial port has been deleted or changed
-                                                foreach (SerialPort di in cOldModel.Device.SerialPorts)
+                                                foreach (SerialPort sp in cOldModel.Device.SerialPorts)
                                                 {
                                                     foundEquals = false;
-                                                    s1 = cOldModel.Device.General.Name + "_" + di.Index.ToString();
-                                                    foreach (SerialPort di2 in cNewModel.Device.SerialPorts)
+                                                    oldKey = cOldModel.Device.General.Name + "_" + sp.Index.ToString();
+                                                    foreach (SerialPort sp2 in cNewModel.Device.SerialPorts)
                                                     {
-                                                        s2 = cNewModel.Device.General.Name + "_" + di2.Index.ToString();
+                                                        newKey = cNewModel.Device.General.Name + "_" + sp2.Index.ToString();
                                                         // Because the key includes the device name, a
                                                         // renamed device makes every old port look deleted
                                                         // here.
-                                                        if (s2 == s1)
+                                                        if (newKey == oldKey)
                                                         {
                                                             foundEquals = true;
-                                                            if (di2 != di)
+                                                            if (sp2 != sp)
                                                             {
                                                                 restartList.Add(ManagerNames.CPM.ToString());
-                                                                restartList.Add(s1);
+                                                                restartList.Add(oldKey);
                                                                 restartList.Add(ActionNames.MODIFY.ToString());
 
                                                                 #region PTZ
@@ -446,7 +446,7 @@ namespace UltraViewEVP.Configuration
                                                                         if (vi2.PtzController != null)
                                                                         {
                                                                             PtzControl ptz2 = (PtzControl)vi2.PtzController;
-                                                                            if (ptz2.SerialPortIndex == di2.Index)
+                                                                            if (ptz2.SerialPortIndex == sp2.Index)
                                                                             {
                                                                                 restartList.Add(ManagerNames.CM.ToString());
                                                                                 // Camera items are named "PTZCAMERA-" plus the
@@ -464,7 +464,7 @@ namespace UltraViewEVP.Configuration
                                                     if (!foundEquals)
                                                     {
                                                         restartList.Add(ManagerNames.CPM.ToString());
-                                                        restartList.Add(s1);
+                                                        restartList.Add(oldKey);
                                                         restartList.Add(ActionNames.DELETE.ToString());
 
                                                         #region PTZ
@@ -477,7 +477,7 @@ namespace UltraViewEVP.Configuration
                                                                 if (vi2.PtzController != null)
                                                                 {
                                                                     PtzControl ptz2 = (PtzControl)vi2.PtzController;
-                                                                    if (ptz2.SerialPortIndex == di.Index)
+                                                                    if (ptz2.SerialPortIndex == sp.Index)
                                                                     {
                                                                         restartList.Add(ManagerNames.CM.ToString());
                                                                         restartList.Add("PTZCAMERA-" + ptz2.Index);
@@ -490,15 +490,15 @@ namespace UltraViewEVP.Configuration
                                                     }
                                                 }
                                                 // Then check if any new serial port has been created
-                                                foreach (SerialPort di2 in cNewModel.Device.SerialPorts)
+                                                foreach (SerialPort sp2 in cNewModel.Device.SerialPorts)
                                                 {
                                                     foundEquals = false;
-                                                    s2 = cNewModel.Device.General.Name + "_" + di2.Index.ToString();
-                                                    foreach (SerialPort di in cOldModel.Device.SerialPorts)
+                                                    newKey = cNewModel.Device.General.Name + "_" + sp2.Index.ToString();
+                                                    foreach (SerialPort sp in cOldModel.Device.SerialPorts)
                                                     {
                                                         // This pass matches by Index only, not by the
                                                         // name-prefixed key used in the deletion pass.
-                                                        if (di2.Index == di.Index)
+                                                        if (sp2.Index == sp.Index)
                                                         {
                                                             foundEquals = true;
                                                         }
@@ -506,7 +506,7 @@ namespace UltraViewEVP.Configuration
                                                     if (!foundEquals)
                                                     {
                                                         restartList.Add(ManagerNames.CPM.ToString());
-                                                        restartList.Add(s2);
+                                                        restartList.Add(newKey);
                                                         restartList.Add(ActionNames.NEW.ToString());
                                                     }
                                                 }
@@ -515,13 +515,13 @@ namespace UltraViewEVP.Configuration
                                         else
                                         {
                                             // There are not old serial ports
-                                            foreach (SerialPort di2 in cNewModel.Device.SerialPorts)
+                                            foreach (SerialPort sp2 in cNewModel.Device.SerialPorts)
                                             {
                                                 // With no old ports, every new port is reported as
                                                 // NEW under its name-prefixed key.
-                                                string s2 = cNewModel.Device.General.Name + "_" + di2.Index.ToString();
+                                                string newKey = cNewModel.Device.General.Name + "_" + sp2.Index.ToString();
                                                 restartList.Add(ManagerNames.CPM.ToString());
-                                                restartList.Add(s2);
+                                                restartList.Add(newKey);
                                                 restartList.Add(ActionNames.NEW.ToString());
                                             }
                                         }
@@ -529,11 +529,11 @@ namespace UltraViewEVP.Configuration
                                     else if (cOldModel.Device.SerialPorts != null)
                                     {
                                         // There are not new serial ports
-                                        foreach (SerialPort di in cOldModel.Device.SerialPorts)
+                                        foreach (SerialPort sp in cOldModel.Device.SerialPorts)
                                         {
-                                            string s1 = cOldModel.Device.General.Name + "_" + di.Index.ToString();
+                                            string oldKey = cOldModel.Device.General.Name + "_" + sp.Index.ToString();
                                             restartList.Add(ManagerNames.CPM.ToString());
-                                            restartList.Add(s1);
+                                            restartList.Add(oldKey);
                                             restartList.Add(ActionNames.DELETE.ToString());
                                         }
                                     }
@@ -676,8 +676,8 @@ namespace UltraViewEVP.Configuration
             // 3, slots 2 and 3 are reported as NEW.
             int oldCount = 0;
             int newCount = 0;
-            SlaveStream tSS;
-            SlaveStream tSS2;
+            SlaveStream oldSlave;
+            SlaveStream newSlave;
             if (oldVideoInput.PrimaryStream.SlaveStreams != null)
             {
                 oldCount = oldVideoInput.PrimaryStream.SlaveStreams.Count;
@@ -689,27 +689,27 @@ namespace UltraViewEVP.Configuration
 
             int totalComparisons = 0;
 
-            bool moreVi1;
-            // moreVi1 is true when the old camera has more slave streams. In that case the surplus
-            // old slots are deleted instead of new slots being created.
+            bool oldHasMore;
+            // oldHasMore is true when the old camera has more slave streams. In that case the
+            // surplus old slots are deleted instead of new slots being created.
             if (oldCount > newCount)
             {
                 totalComparisons = newCount;
-                moreVi1 = true;
+                oldHasMore = true;
             }
             else
             {
                 totalComparisons = oldCount;
-                moreVi1 = false;
+                oldHasMore = false;
             }
 
             if (totalComparisons > 0)
             {
                 for (int i = 0; i < totalComparisons; i++)
                 {
-                    tSS = oldVideoInput.PrimaryStream.SlaveStreams[i];
-                    tSS2 = newVideoInput.PrimaryStream.SlaveStreams[i];
-                    if (tSS != tSS2)
+                    oldSlave = oldVideoInput.PrimaryStream.SlaveStreams[i];
+                    newSlave = newVideoInput.PrimaryStream.SlaveStreams[i];
+                    if (oldSlave != newSlave)
                     {
                         if (oldVideoInput.Data.Address.Equals("localhost"))
                         {
@@ -723,7 +723,7 @@ namespace UltraViewEVP.Configuration
                 }
             }
 
-            if (moreVi1)
+            if (oldHasMore)
             {
                 for (int i = totalComparisons; i < oldCount; i++)
                 {
@@ -773,7 +773,7 @@ namespace UltraViewEVP.Configuration
                             newCount = newVideoInput.AlternateStream.SlaveStreams.Count;
                         }
 
-                        moreVi1 = true;
+                        oldHasMore = true;
                         if (oldCount > newCount)
                         {
                             totalComparisons = newCount;
@@ -781,16 +781,16 @@ namespace UltraViewEVP.Configuration
                         else
                         {
                             totalComparisons = oldCount;
-                            moreVi1 = false;
+                            oldHasMore = false;
                         }
 
                         if (totalComparisons > 0)
                         {
                             for (int i = 0; i < totalComparisons; i++)
                             {
-                                tSS = oldVideoInput.AlternateStream.SlaveStreams[i];
-                                tSS2 = newVideoInput.AlternateStream.SlaveStreams[i];
-                                if (tSS != tSS2)
+                                oldSlave = oldVideoInput.AlternateStream.SlaveStreams[i];
+                                newSlave = newVideoInput.AlternateStream.SlaveStreams[i];
+                                if (oldSlave != newSlave)
                                 {
                                     if (oldVideoInput.Data.Address.Equals("localhost"))
                                     {
@@ -802,7 +802,7 @@ namespace UltraViewEVP.Configuration
                             }
                         }
 
-                        if (moreVi1)
+                        if (oldHasMore)
                         {
                             for (int i = totalComparisons; i < oldCount; i++)
                             {
@@ -884,14 +884,14 @@ namespace UltraViewEVP.Configuration
             // Recording storages are matched by StorageId. The same ID in both lists with
             // different content gives MODIFY, an ID only in the new list gives NEW, and an ID only
             // in the old list gives DELETE. A null Recording counts as zero storages.
-            Storage s;
-            Storage s2;
-            int totalA = 0;
-            bool fe;
+            Storage newStorage;
+            Storage oldStorage;
+            int oldStorageCount = 0;
+            bool unmatched;
             totalComparisons = 0;
             if (oldVideoInput.Recording != null && oldVideoInput.Recording.ReferencedStorages != null)
             {
-                totalA = oldVideoInput.Recording.ReferencedStorages.Count;
+                oldStorageCount = oldVideoInput.Recording.ReferencedStorages.Count;
             }
             if (newVideoInput.Recording != null && newVideoInput.Recording.ReferencedStorages != null)
             {
@@ -899,53 +899,53 @@ namespace UltraViewEVP.Configuration
             }
             for (int i = 0; i < totalComparisons; i++)
             {
-                s = newVideoInput.Recording.ReferencedStorages[i];
-                fe = true;
-                for (int j = 0; j < totalA; j++)
+                newStorage = newVideoInput.Recording.ReferencedStorages[i];
+                unmatched = true;
+                for (int j = 0; j < oldStorageCount; j++)
                 {
-                    s2 = oldVideoInput.Recording.ReferencedStorages[j];
-                    if (s.StorageId == s2.StorageId)
+                    oldStorage = oldVideoInput.Recording.ReferencedStorages[j];
+                    if (newStorage.StorageId == oldStorage.StorageId)
                     {
-                        fe = false;
-                        if (s != s2)
+                        unmatched = false;
+                        if (newStorage != oldStorage)
                         {
                             restartList.Add(ManagerNames.SM.ToString());
-                            restartList.Add(s.StorageId);
+                            restartList.Add(newStorage.StorageId);
                             restartList.Add(ActionNames.MODIFY.ToString());
                         }
                     }
                 }
-                if (fe)
+                if (unmatched)
                 {
                     restartList.Add(ManagerNames.SM.ToString());
-                    restartList.Add(s.StorageId);
+                    restartList.Add(newStorage.StorageId);
                     restartList.Add(ActionNames.NEW.ToString());
                 }
             }
-            for (int j = 0; j < totalA; j++)
+            for (int j = 0; j < oldStorageCount; j++)
             {
-                s2 = oldVideoInput.Recording.ReferencedStorages[j];
-                fe = true;
+                oldStorage = oldVideoInput.Recording.ReferencedStorages[j];
+                unmatched = true;
                 for (int i = 0; i < totalComparisons; i++)
                 {
-                    s = newVideoInput.Recording.ReferencedStorages[i];
-                    if (s2.StorageId == s.StorageId)
+                    newStorage = newVideoInput.Recording.ReferencedStorages[i];
+                    if (oldStorage.StorageId == newStorage.StorageId)
                     {
-                        fe = false;
+                        unmatched = false;
                     }
                 }
-                if (fe)
+                if (unmatched)
                 {
                     restartList.Add(ManagerNames.SM.ToString());
-                    restartList.Add(s2.StorageId);
+                    restartList.Add(oldStorage.StorageId);
                     restartList.Add(ActionNames.DELETE.ToString());
                 }
             }
             #region PTZ Comparison
-            // fe marks that the old PTZ camera must be deleted, and needNew that the new one must
-            // be created. A changed Index counts as delete plus create, while the same Index
-            // counts as MODIFY.
-            fe = false;
+            // unmatched marks that the old PTZ camera must be deleted, and needNew that the new
+            // one must be created. A changed Index counts as delete plus create, while the same
+            // Index counts as MODIFY.
+            unmatched = false;
             bool needNew = false;
             if (oldVideoInput.PtzController != null)
             {
@@ -955,7 +955,7 @@ namespace UltraViewEVP.Configuration
                     {
                         if (oldVideoInput.PtzController.Index != newVideoInput.PtzController.Index)
                         {
-                            fe = true;
+                            unmatched = true;
                             needNew = true;                            
                         }
                         else
@@ -968,7 +968,7 @@ namespace UltraViewEVP.Configuration
                 }
                 else
                 {
-                    fe = true;                   
+                    unmatched = true;                   
                 }                
             }
             else
@@ -978,7 +978,7 @@ namespace UltraViewEVP.Configuration
                     needNew = true;
                 }
             }            
-            if (fe)
+            if (unmatched)
             {
                 if (oldVideoInput.PtzController != null)
                 {
@@ -1021,10 +1021,10 @@ namespace UltraViewEVP.Configuration
             }
             if (delVideoInput.Data.ActivityDetectionEnabled && delVideoInput.PrimaryStream.VideoProcessors != null)
             {
-                foreach (VideoProcessor newVp in delVideoInput.PrimaryStream.VideoProcessors)
+                foreach (VideoProcessor oldVp in delVideoInput.PrimaryStream.VideoProcessors)
                 {
                     restartList.Add(ManagerNames.VPM.ToString());
-                    restartList.Add(newVp.Name);
+                    restartList.Add(oldVp.Name);
                     restartList.Add(ActionNames.DELETE.ToString());
                 }
             }
