@@ -169,9 +169,6 @@ namespace UltraViewEVP.Configuration
                 throw new Exception("[Xml2Reg] Building XML configuration", ex);
             }
 
-            // This node list is not used further in this method.
-            XmlNodeList listOfVideoProcessorNodes = this.xmlConfiguration.SelectNodes("//CaldaRoConfiguration/VideoInputList/VideoInput");
-
             // The nodes below are added under "Surveillance Services", which must already exist
             // from SerializeRegistry or the indexer throws.
             this.registry.Root.SubNodes["Surveillance Services"].AddSubNode("Video Equipment Manager");
@@ -179,27 +176,27 @@ namespace UltraViewEVP.Configuration
 
             this.registry.Root.SubNodes["Surveillance Services"].AddSubNode("Audio Sources");
             //// Registry creation, keep 2 sub-indents levels max.
-            VWRegistryNode Node = this.registry.Root.SubNodes["Surveillance Services"].AddSubNode("Storage Access Manager");
-            Node.AddSubKey("TcpPort", 11001);
-            Node.AddSubKey("TcpFirstPort", 15001);
-            Node.AddSubKey("TcpLastPort", 65535);
-            Node.AddSubKey("UdpEnable", 1);
-            Node.AddSubKey("UdpSourcePort", 0);
-            Node.AddSubKey("UdpInterface", 0);
-            Node.AddSubKey("UdpPrecedence", 0);
-            Node.AddSubKey("DebugFlags", 0);
-            Node.AddSubKey("MaxAlarmLogSize", 5000);
-            Node.AddSubKey("OverwriteAlarmsIfNecessary", 1);
+            VWRegistryNode storageAccessNode = this.registry.Root.SubNodes["Surveillance Services"].AddSubNode("Storage Access Manager");
+            storageAccessNode.AddSubKey("TcpPort", 11001);
+            storageAccessNode.AddSubKey("TcpFirstPort", 15001);
+            storageAccessNode.AddSubKey("TcpLastPort", 65535);
+            storageAccessNode.AddSubKey("UdpEnable", 1);
+            storageAccessNode.AddSubKey("UdpSourcePort", 0);
+            storageAccessNode.AddSubKey("UdpInterface", 0);
+            storageAccessNode.AddSubKey("UdpPrecedence", 0);
+            storageAccessNode.AddSubKey("DebugFlags", 0);
+            storageAccessNode.AddSubKey("MaxAlarmLogSize", 5000);
+            storageAccessNode.AddSubKey("OverwriteAlarmsIfNecessary", 1);
             // bool.Parse throws when the node is missing or empty, since GetValueOf then returns
             // an empty string.
-            bool IpFragmentation = bool.Parse(this.GetValueOf(this.xmlConfiguration.SelectSingleNode("//CaldaRoConfiguration/Device/Network/IpFragmentationEnabled")));
+            bool ipFragmentation = bool.Parse(this.GetValueOf(this.xmlConfiguration.SelectSingleNode("//CaldaRoConfiguration/Device/Network/IpFragmentationEnabled")));
             // The registry stores the flag as 1 or 0, not as a boolean.
-            Node.AddSubKey("UdpIpFragmentation", (IpFragmentation == true) ? 1 : 0); 
+            storageAccessNode.AddSubKey("UdpIpFragmentation", ipFragmentation ? 1 : 0); 
 
-            Node.AddSubKey("MaxVideoPlaybacks", 20);
+            storageAccessNode.AddSubKey("MaxVideoPlaybacks", 20);
 
-            VWRegistryNode n = this.registry.Root.SubNodes["Surveillance Services"].AddSubNode("Required Files");
-            n.AddSubNode("PluginsConfig");
+            VWRegistryNode requiredFilesNode = this.registry.Root.SubNodes["Surveillance Services"].AddSubNode("Required Files");
+            requiredFilesNode.AddSubNode("PluginsConfig");
 
             this.BuildLogsSettings();
 
@@ -210,9 +207,7 @@ namespace UltraViewEVP.Configuration
         /// </summary>
         private void BuildLogsSettings()
         {
-            XmlNode node = null;
-
-            node = this.xmlConfiguration.SelectSingleNode("//CaldaRoConfiguration/Device/General/Model");
+            XmlNode node = this.xmlConfiguration.SelectSingleNode("//CaldaRoConfiguration/Device/General/Model");
             // Throws if the Model node is missing or has no child.
             string modelDevice = node.ChildNodes[0].InnerText.Trim();
 
