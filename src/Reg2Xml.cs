@@ -152,7 +152,7 @@ namespace UltraViewEVP.Configuration
         {
             // A zero fpsDenominator yields infinity or NaN here rather than an exception, since
             // the division is in double.
-            double result = (double)fpsNumerator / (double)fpsDenominator;
+            double result = (double)fpsNumerator / fpsDenominator;
             // Rounds to the nearest half frame per second; the small offset pushes exact quarter
             // values upward, e.g. 30000/1001 = 29.97 gives 30, and 12.25 gives 12.5.
             result = Math.Round((result + 0.0001) * 2) / 2;
@@ -162,7 +162,7 @@ namespace UltraViewEVP.Configuration
 
             // Nominal camera rate as a whole number, e.g. 30000/1001 rounds to 30 and 25/1 stays
             // 25.
-            int refinedFpsNumerator = (int)Math.Round((float)numerator / (float)denominator);
+            int refinedFpsNumerator = (int)Math.Round((float)numerator / denominator);
             // Integer division, so with denominator 1001 and fpsDenominator 3003 the skip is 2;
             // with denominator 1 the skip is fpsDenominator - 1.
             int skip = (fpsDenominator - denominator) / denominator;
@@ -174,11 +174,11 @@ namespace UltraViewEVP.Configuration
                 case Manufacturers.Spectrocera:
                     if (isLowLatency)
                     {
-                        fps = CameraSettings.RetrieveFrameRate("SVC8", skip, (double)refinedFpsNumerator);
+                        fps = CameraSettings.RetrieveFrameRate("SVC8", skip, refinedFpsNumerator);
                     }
                     else
                     {
-                        fps = CameraSettings.RetrieveFrameRate("SVC16", skip, (double)refinedFpsNumerator);
+                        fps = CameraSettings.RetrieveFrameRate("SVC16", skip, refinedFpsNumerator);
                     }
 
                     // A non-positive lookup result means no table entry matched, so the rounded
@@ -190,7 +190,7 @@ namespace UltraViewEVP.Configuration
 
                     break;
                 case Manufacturers.Axis:
-                    fps = CameraSettings.RetrieveFrameRate("AXIS", skip, (double)refinedFpsNumerator);
+                    fps = CameraSettings.RetrieveFrameRate("AXIS", skip, refinedFpsNumerator);
                     if (fps > 0)
                     {
                         result = fps;
